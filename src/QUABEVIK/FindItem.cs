@@ -94,6 +94,8 @@ namespace QUABEVIK
 			this.Controls.Add(this.findBox);
 			this.Icon = ((System.Drawing.Icon)(resources.GetObject("$this.Icon")));
 			this.Text = "Find";
+			// The device shows the toolbar below the form; here it docks at the bottom.
+			this.toolBar.Dock = DockStyle.Bottom;
 			this.Controls.Add(toolBar);
 			this.Closing += new System.ComponentModel.CancelEventHandler(this.OnClose);
 			this.Load += new System.EventHandler(this.OnLoad);

@@ -121,6 +121,9 @@ namespace QUABEVIK
 			StorageTree.ShowPlusMinus = false;
 			StorageTree.ContextMenu = this.contextMenu;
 			this.Controls.Add(StorageTree);
+			// The toolbar docks inside the form here, so the tree fills what it leaves.
+			StorageTree.Dock = DockStyle.Fill;
+			StorageTree.BringToFront();
 			StorageTree.DCEvent += new DblClckHandler(this.StorageTree_DCEvent);
 			// Writes the embedded language files to disk first, so multilang can list them.
 			CheckUploadLanguages();

@@ -79,6 +79,10 @@ namespace QUABEVIK {
             this.retrData.Text = "Rerieve synchronized data";
             this.retrData.Click += new System.EventHandler(this.retrData_Click);
             this.toolBar.Buttons.Add(this.CancelButton);
+            this.toolBar.ButtonClick += new System.Windows.Forms.ToolBarButtonClickEventHandler(this.toolBar_ButtonClick);
+            // The device shows the toolbar below the form; here it docks at the bottom.
+            this.toolBar.Dock = DockStyle.Bottom;
+            this.ClientSize = new System.Drawing.Size(240, 294);
             this.BackColor = System.Drawing.Color.LightSteelBlue;
             this.Controls.Add(this.retrData);
             this.Controls.Add(this.labelAS);
@@ -94,7 +98,12 @@ namespace QUABEVIK {
 		}
 		#endregion
 
+		private void toolBar_ButtonClick(object sender, System.Windows.Forms.ToolBarButtonClickEventArgs e) {
+			Close();
+		}
+
 		private void OnLoad(object sender, EventArgs e) {
+			this.CancelButton.Text = multiLang["cancel_button"];
 			this.sendData.Text = multiLang["send_data_sync"];
 			this.retrData.Text = multiLang["retr_data_sync"];
 			this.retrData.Enabled = false;

@@ -40,8 +40,19 @@ namespace QUABEVIK {
 			get {return entPassword;}
 		}
 
-		public enpass() {
+		public enpass(string iconNamespace, int mode, ref multilang ml, ref prop p) {
 			InitializeComponent();
+			enterPassMode = mode;
+			localMl = ml;
+			Prop = p;
+			landscapeMode = Screen.PrimaryScreen.Bounds.Width > Screen.PrimaryScreen.Bounds.Height;
+			ok = IconsManager.getIcon (IconsManager.Ok);
+			cancel = IconsManager.getIcon (IconsManager.Cancel);
+			// The digit pad picture, and where it is drawn: rect is the tap area OnMouseDown reads.
+			img = new Bitmap (System.Reflection.Assembly.GetExecutingAssembly ().GetManifestResourceStream (iconNamespace + ".digitpad.gif"));
+			ia = new ImageAttributes ();
+			rect = new Rectangle (53, 150, 135, 100);
+			rect1 = new Rectangle (168, 110, 135, 100);
 		}
 
 		protected override void Dispose( bool disposing ) {
@@ -107,6 +118,9 @@ namespace QUABEVIK {
 			this.toolBar.Buttons.Add(this.OkButton);
 			this.toolBar.Buttons.Add(this.CancelButton);
 			this.toolBar.ButtonClick += new System.Windows.Forms.ToolBarButtonClickEventHandler(this.toolBar_ButtonClick);
+			// The device shows the toolbar below the form; here it docks at the bottom, below the digit pad.
+			this.toolBar.Dock = DockStyle.Bottom;
+			this.ClientSize = new System.Drawing.Size(240, 284);
 
 			this.imL.ImageSize = new System.Drawing.Size(16, 16);
 
