@@ -24,6 +24,7 @@ namespace QUABEVIK.Tests
 		private System.Windows.Forms.Timer timer;
 		private DateTime lastStep;
 		private string failure;
+		private static string answerError;
 
 		/// <summary>
 		/// Starts from a clean machine: no settings, language files or autobackup beside the exe,
@@ -67,6 +68,7 @@ namespace QUABEVIK.Tests
 			{
 				try
 				{
+					answerError = null;
 					timer = new System.Windows.Forms.Timer();
 					timer.Interval = 50;
 					timer.Tick += Tick;
@@ -85,10 +87,11 @@ namespace QUABEVIK.Tests
 			});
 			thread.Start();
 			thread.Join();
-			if(error != null)
+			if(error != null && failure == null)
 			{
 				throw new Exception("The run failed", error);
 			}
+			Assert.True(answerError == null, answerError);
 			Assert.True(failure == null, failure);
 			Assert.True(steps.Count == 0, steps.Count + " answers left unused");
 		}
@@ -137,7 +140,7 @@ namespace QUABEVIK.Tests
 				// Unanswered: note it and close the dialog, so the run can end.
 				if(failure == null)
 				{
-					failure = "No answer for " + top.GetType().Name + " " + Text(top);
+					failure = "No answer for " + top.GetType().Name + " " + Text(top) + " after " + string.Join(" / ", (string[])Messages.ToArray(typeof(string)));
 				}
 				top.DialogResult = DialogResult.Cancel;
 			}
@@ -160,7 +163,14 @@ namespace QUABEVIK.Tests
 
 		public static object Call(object o, string method, params object[] args)
 		{
-			return o.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(o, args);
+			foreach(MethodInfo m in o.GetType().GetMethods(BindingFlags.Instance | BindingFlags.NonPublic))
+			{
+				if(m.Name == method && m.DeclaringType == o.GetType() && m.GetParameters().Length == args.Length)
+				{
+					return m.Invoke(o, args);
+				}
+			}
+			throw new MissingMethodException(o.GetType().Name, method);
 		}
 
 		public void Menu(string item)
@@ -245,10 +255,25 @@ namespace QUABEVIK.Tests
 		/// </summary>
 		private static void Later(Form f, MethodInvoker act)
 		{
-			f.BeginInvoke(act);
+			f.BeginInvoke((MethodInvoker)delegate()
+			{
+				try
+				{
+					act();
+				}
+				catch(Exception e)
+				{
+					answerError = e.ToString();
+				}
+			});
 		}
 
-		public static void Set(Form f, string field, string text)
+		public static void Press(object f, string button)
+		{
+			((Button)Get(f, button)).PerformClick();
+		}
+
+		public static void Set(object f, string field, string text)
 		{
 			((Control)Get(f, field)).Text = text;
 		}
@@ -274,7 +299,7 @@ namespace QUABEVIK.Tests
 			{
 				Set(f, "pathBox", folder);
 				f.SelectedFile = file;
-				((Button)Get(f, "okButton")).PerformClick();
+				Press(f, "okButton");
 			}, DialogResult.None);
 		}
 
