@@ -104,15 +104,15 @@ namespace QUABEVIK
 
 		private void b1_Click(object sender, System.EventArgs e)
 		{
-			// Retry means restore from autobackup, No means manual backup and Cancel means leave;
-			// the caller relies on this mapping.
+			// Retry means restore from autobackup, Ignore means manual backup and Cancel means
+			// leave; the caller relies on this mapping.
 			this.DialogResult = DialogResult.Retry; 
 		}
 
 		private void button1_Click(object sender, System.EventArgs e)
 		{
 			//manual backup
-		 	this.DialogResult = DialogResult.No;
+		 	this.DialogResult = DialogResult.Ignore;
 		}
 
 		private void button2_Click(object sender, System.EventArgs e)

@@ -1951,8 +1951,9 @@ namespace QUABEVIK
 			{
 				if(p != null)
 				{
+					// Closed but not disposed: disposing a dialog inside its own modal loop
+					// stalls that loop, and the restore dialog would not open.
 					p.Close();
-					p.Dispose();
 					p = null;
 					BackupDialog(false);
 					this.Focus();

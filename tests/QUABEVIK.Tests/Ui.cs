@@ -193,11 +193,16 @@ namespace QUABEVIK.Tests
 			return Tree.SelectedNode;
 		}
 
-		public XmlDocument Data()
+		public static XmlDocument Load(string file)
 		{
 			XmlDocument doc = new XmlDocument();
-			doc.Load(DataFile);
+			doc.Load(file);
 			return doc;
+		}
+
+		public XmlDocument Data()
+		{
+			return Load(DataFile);
 		}
 
 		/// <summary>
