@@ -204,7 +204,7 @@ namespace CybeNex
 			// button1
 			// 
 			button1.Location = new System.Drawing.Point(32, 144);
-			button1.Size = new System.Drawing.Size(176, 20);
+			button1.Size = new System.Drawing.Size(176, 24);
 			button1.Text = "Generate password";
 			button1.Click += new System.EventHandler(button1_Click);
 			// 
@@ -217,7 +217,7 @@ namespace CybeNex
 			// button2
 			// 
 			button2.Location = new System.Drawing.Point(32, 208);
-			button2.Size = new System.Drawing.Size(176, 20);
+			button2.Size = new System.Drawing.Size(176, 24);
 			button2.Text = "Copy to buffer";
 			button2.Click += new System.EventHandler(button2_Click);
 			// 

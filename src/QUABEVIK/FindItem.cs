@@ -76,11 +76,11 @@ namespace QUABEVIK
 			this.caseCheckBox.Size = new System.Drawing.Size(224, 20);
 			this.caseCheckBox.Text = "case sensitive";
 			this.searchButton.Location = new System.Drawing.Point(16, 84);
-			this.searchButton.Size = new System.Drawing.Size(96, 20);
+			this.searchButton.Size = new System.Drawing.Size(96, 24);
 			this.searchButton.Text = "Search";
 			this.searchButton.Click += new System.EventHandler(this.searchButton_Click);
 			this.cancelButton.Location = new System.Drawing.Point(128, 84);
-			this.cancelButton.Size = new System.Drawing.Size(96, 20);
+			this.cancelButton.Size = new System.Drawing.Size(96, 24);
 			this.cancelButton.Text = "Cancel";
 			this.cancelButton.Click += new System.EventHandler(this.cancelButton_Click);
 			this.searchLabel.Location = new System.Drawing.Point(16, 8);

@@ -46,6 +46,8 @@ namespace QUABEVIK {
 			localMl = ml;
 			Prop = p;
 			landscapeMode = Screen.PrimaryScreen.Bounds.Width > Screen.PrimaryScreen.Bounds.Height;
+			// Room for the layout of each orientation, with the toolbar below it.
+			this.ClientSize = new Size (landscapeMode ? 326 : 240, 284);
 			ok = IconsManager.getIcon (IconsManager.Ok);
 			cancel = IconsManager.getIcon (IconsManager.Cancel);
 			// The digit pad picture, and where it is drawn: rect is the tap area OnMouseDown reads.
@@ -120,7 +122,6 @@ namespace QUABEVIK {
 			this.toolBar.ButtonClick += new System.Windows.Forms.ToolBarButtonClickEventHandler(this.toolBar_ButtonClick);
 			// The device shows the toolbar below the form; here it docks at the bottom, below the digit pad.
 			this.toolBar.Dock = DockStyle.Bottom;
-			this.ClientSize = new System.Drawing.Size(240, 284);
 
 			this.imL.ImageSize = new System.Drawing.Size(16, 16);
 

@@ -224,8 +224,14 @@ namespace QUABEVIK.Tests
 				ui.Expect(Find(""), ui.Message(), Ui.On<FindItem>(f => { }, DialogResult.Cancel), Find("zzz"), ui.Message());
 				ui.Menu("menuFind");
 				ui.Menu("menuFind");
+				ui.Expect(Ui.On<FindItem>(delegate(FindItem f)
+				{
+					Ui.Set(f, "findBox", "BAN");
+					OptionsTests.Check(f, "caseCheckBox", true);
+				}), ui.Message());
+				ui.Menu("menuFind");
 			});
-			Assert.Equal(new object[] {"No more items found", "Enter a text to search for", "Nothing found"}, ui.Messages.ToArray());
+			Assert.Equal(new object[] {"No more items found", "Enter a text to search for", "Nothing found", "Nothing found"}, ui.Messages.ToArray());
 		}
 	}
 }

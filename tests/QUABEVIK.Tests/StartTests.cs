@@ -102,5 +102,29 @@ namespace QUABEVIK.Tests
 				Assert.Equal("123", ui.Main.PSproperties.password);
 			});
 		}
+	
+		[Fact]
+		public void FilePickerRefusesMissingFolderFileAndName()
+		{
+			Ui ui = new Ui();
+			ui.Run(delegate()
+			{
+				ui.Open("secret");
+				ui.Main.Dispose();
+				ui.Start(
+					Ui.On<enpass>(f => Ui.Press(f, "buttonCF"), DialogResult.None),
+					Ui.File(ui.Dir + "/none", "t.dat"),
+					ui.Message(),
+					Ui.File(ui.Dir, "none.dat"),
+					ui.Message(),
+					Ui.File(ui.Dir, "t.dat"),
+					Ui.On<enpass>(f => Ui.Press(f, "buttonNF"), DialogResult.None),
+					Ui.File(ui.Dir, ""),
+					ui.Message(),
+					Ui.On<CybeNex.sdir>(f => { }, DialogResult.Cancel),
+					Ui.Password("secret"));
+			});
+			Assert.Equal(new object[] {"The folder does not exist", "Choose an existing file", "Enter a file name"}, ui.Messages.ToArray());
+		}
 	}
 }

@@ -108,6 +108,22 @@ namespace QUABEVIK.Tests
 			});
 		}
 
+		[Fact]
+		public void ALanguageFallsBackToEnglishForKeysItLacks()
+		{
+			Ui ui = new Ui();
+			File.WriteAllText(Path.Combine(Ui.ExeFolder, "turkish.lng"), "file=Dosya\n");
+			ui.Run(delegate()
+			{
+				ui.Open();
+				MenuItem[] languages = Items((Menu)Ui.Get(ui.Main, "menuLang"));
+				Assert.Equal("Turkish", languages[languages.Length - 1].Text);
+				languages[languages.Length - 1].PerformClick();
+				Assert.Equal("Dosya", ((MenuItem)Ui.Get(ui.Main, "menuFile")).Text);
+				Assert.Equal("Item", ((MenuItem)Ui.Get(ui.Main, "menuItem")).Text);
+			});
+		}
+
 		private static MenuItem[] Items(Menu menu)
 		{
 			MenuItem[] items = new MenuItem[menu.MenuItems.Count];
