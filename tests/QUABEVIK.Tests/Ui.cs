@@ -119,6 +119,12 @@ namespace QUABEVIK.Tests
 					top = f;
 				}
 			}
+			if(top == null && steps.Count > 0 && DateTime.Now - lastStep > TimeSpan.FromSeconds(60))
+			{
+				// A stalled loop with no dialog to answer cannot be ended from here.
+				Console.Error.WriteLine("Stalled with " + steps.Count + " answers left");
+				Environment.Exit(1);
+			}
 			// An answer acts after its tick, so the next waits until it has.
 			if(top == null || DateTime.Now - lastStep < TimeSpan.FromMilliseconds(300))
 			{
