@@ -5,7 +5,8 @@ namespace QUABEVIK
 	/// <summary>
 	/// One item or folder (ItemType -1) as the edit form and the storage exchange it. Fields are
 	/// read and written as this[i, "Label"], this[i, "Text"] and this[i, "Secure"] ("true" or
-	/// "false"); writing index CurCount adds a field. CurCount is the number of fields.
+	/// "false"); writing index CurCount, or raising CurCount, adds fields. CurCount is the number
+	/// of fields.
 	/// </summary>
 	public class PSItem
 	{
@@ -23,10 +24,6 @@ namespace QUABEVIK
 				while(fields.Count < value)
 				{
 					fields.Add(new Hashtable());
-				}
-				if(fields.Count > value)
-				{
-					fields.RemoveRange(value, fields.Count - value);
 				}
 			}
 		}

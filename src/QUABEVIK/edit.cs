@@ -250,7 +250,6 @@ namespace QUABEVIK
 		{
 			psi.Name = nameBox.Text;
 			psi.ItemType = itemType;
-			psi.CurCount = fields.Count;
 			for(int i = 0; i < fields.Count; i++)
 			{
 				Field f = (Field)fields[i];
