@@ -67,12 +67,8 @@ namespace QUABEVIK.Tests
 			Assert.Equal("me@bank.example", item["email"].InnerText);
 			Assert.Equal("alice", item["uname"].InnerText);
 			Assert.Equal("call them", item["memo"].InnerText);
-			string cipher = item["pass"].InnerText, plain = "";
 			Assert.Equal("true", item["pass"].Attributes["secure"].Value);
-			BlowfishLibrary.BlowFish bf = new BlowfishLibrary.BlowFish();
-			bf.SetPassword("secret");
-			Assert.Equal(1, bf.DecryptStr(ref cipher, ref plain));
-			Assert.Equal("pw-42", plain);
+			Assert.Equal("pw-42", Ui.Decrypt(item["pass"].InnerText, "secret"));
 		}
 
 		[Fact]

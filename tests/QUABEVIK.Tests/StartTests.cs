@@ -1,7 +1,6 @@
 using System.Drawing;
 using System.IO;
 using System.Windows.Forms;
-using System.Xml;
 using Xunit;
 
 namespace QUABEVIK.Tests
@@ -28,17 +27,9 @@ namespace QUABEVIK.Tests
 				Assert.True(ui.Tree.Top >= ((Control)Ui.Get(ui.Main, "toolBar")).Bottom);
 			});
 			Assert.Equal(new object[] {"This is the first start. Choose the folder and the name of the data file, then set the master password. Keep it in mind: without it the data cannot be read.", "The password is empty", "The two passwords differ"}, ui.Messages.ToArray());
-			XmlDocument settings = new XmlDocument();
-			settings.Load(Path.Combine(Ui.ExeFolder, "PasswordStorage.ini"));
-			Assert.Equal("mine.dat", settings.SelectSingleNode("/property/file").InnerText);
-			XmlDocument data = new XmlDocument();
-			data.Load(Path.Combine(ui.Dir, "mine.dat"));
-			string keyword = data.SelectSingleNode("/storage/keyword").InnerText;
-			string plain = "";
-			BlowfishLibrary.BlowFish bf = new BlowfishLibrary.BlowFish();
-			bf.SetPassword("secret");
-			Assert.Equal(1, bf.DecryptStr(ref keyword, ref plain));
-			Assert.Equal("Nyx Password Storage Keyword", plain);
+			Assert.Equal("mine.dat", Ui.Load(Path.Combine(Ui.ExeFolder, "PasswordStorage.ini")).SelectSingleNode("/property/file").InnerText);
+			string keyword = Ui.Load(Path.Combine(ui.Dir, "mine.dat")).SelectSingleNode("/storage/keyword").InnerText;
+			Assert.Equal("Nyx Password Storage Keyword", Ui.Decrypt(keyword, "secret"));
 		}
 	
 		[Fact]

@@ -206,6 +206,18 @@ namespace QUABEVIK.Tests
 			return doc;
 		}
 
+		/// <summary>
+		/// Decrypts a stored text with the password; it must decrypt.
+		/// </summary>
+		public static string Decrypt(string cipher, string password)
+		{
+			string plain = "";
+			BlowfishLibrary.BlowFish bf = new BlowfishLibrary.BlowFish();
+			bf.SetPassword(password);
+			Assert.Equal(1, bf.DecryptStr(ref cipher, ref plain));
+			return plain;
+		}
+
 		public XmlDocument Data()
 		{
 			return Load(DataFile);
