@@ -2481,8 +2481,8 @@ namespace QUABEVIK
 				}
 				else
 				{
-					// Folders are written with a space as content and no children.
-					item = "<node type='folder' name='" + EscapeXml(psi.Name) + "' syncinfo ='" + getCurDateTime() + "' > </node>";
+					// Folders are written with no content and no children.
+					item = "<node type='folder' name='" + EscapeXml(psi.Name) + "' syncinfo ='" + getCurDateTime() + "' ></node>";
 				}
 				// Parsing happens here, so the EscapeXml calls above are what keep names and texts
 				// from breaking the markup.

@@ -36,11 +36,11 @@ namespace QUABEVIK.Tests
 		}
 
 		/// <summary>
-		/// Adds the item "Bank" (type 17, three fields, a memo) to the root.
+		/// Adds the item "Bank" (type 17, three fields, a memo) to the root or to a folder.
 		/// </summary>
-		public static void AddBank(Ui ui)
+		public static void AddBank(Ui ui, string folder = "Nyx Password Storage")
 		{
-			ui.Select("Nyx Password Storage");
+			ui.Select(folder);
 			ui.Expect(
 				Ui.On<edit>(f => Ui.Press(f, "typeButton"), DialogResult.None),
 				Ui.On<IconSelection>(delegate(IconSelection f)

@@ -41,7 +41,10 @@ namespace QUABEVIK.Tests
 			ui.Run(delegate()
 			{
 				ui.Open("secret");
-				ItemTests.AddBank(ui);
+				ui.Select("Nyx Password Storage");
+				ui.Expect(ItemTests.Folder("Cards"));
+				ui.Menu("menuItemNewFolder");
+				ItemTests.AddBank(ui, "Cards");
 				ui.Expect(Ui.Password("other"));
 				ui.Menu("menuPass");
 				ui.Main.Dispose();
