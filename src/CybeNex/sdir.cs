@@ -112,6 +112,7 @@ namespace CybeNex
 			this.Controls.Add(this.listView);
 			this.Controls.Add(this.pathBox);
 			this.Controls.Add(this.labelPath);
+			this.ActiveControl = this.fileBox;
 		}
 		#endregion
 

@@ -68,6 +68,7 @@ namespace QUABEVIK
 			this.Controls.Add(this.okButton);
 			this.Controls.Add(this.nameBox);
 			this.Controls.Add(this.labelName);
+			this.ActiveControl = this.nameBox;
 		}
 		#endregion
 	}

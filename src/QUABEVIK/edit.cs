@@ -159,6 +159,7 @@ namespace QUABEVIK
 			this.Controls.Add(this.typeButton);
 			this.Controls.Add(this.nameBox);
 			this.Controls.Add(this.labelName);
+			this.ActiveControl = this.nameBox;
 		}
 		#endregion
 

@@ -32,7 +32,11 @@ namespace QUABEVIK.Tests
 
 		public static Func<Form, bool> Folder(string name)
 		{
-			return Ui.On<cFolder>(f => Ui.Set(f, "nameBox", name));
+			return Ui.On<cFolder>(delegate(cFolder f)
+			{
+				Assert.Same(Ui.Get(f, "nameBox"), f.ActiveControl);
+				Ui.Set(f, "nameBox", name);
+			});
 		}
 
 		/// <summary>
@@ -42,7 +46,11 @@ namespace QUABEVIK.Tests
 		{
 			ui.Select(folder);
 			ui.Expect(
-				Ui.On<edit>(f => Ui.Press(f, "typeButton"), DialogResult.None),
+				Ui.On<edit>(delegate(edit f)
+				{
+					Assert.Same(Ui.Get(f, "nameBox"), f.ActiveControl);
+					Ui.Press(f, "typeButton");
+				}, DialogResult.None),
 				Ui.On<IconSelection>(delegate(IconSelection f)
 				{
 					((ListView)Ui.Get(f, "listView")).Items[17].Selected = true;

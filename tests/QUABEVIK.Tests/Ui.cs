@@ -320,6 +320,7 @@ namespace QUABEVIK.Tests
 		{
 			return On<CybeNex.sdir>(delegate(CybeNex.sdir f)
 			{
+				Assert.Same(Get(f, "fileBox"), f.ActiveControl);
 				Set(f, "pathBox", folder);
 				f.SelectedFile = file;
 				Press(f, "okButton");
