@@ -3469,7 +3469,7 @@ namespace QUABEVIK
 		}
 
 		/// <summary>
-		/// Runs every 5000 ms. It exits once the elapsed time's Minutes component is greater than
+		/// Runs every 5000 ms. It exits once the whole minutes elapsed are more than
 		/// minuts. For example, with minuts 5 it exits at the first tick after 6 whole minutes
 		/// without resetTimer.
 		/// </summary>
@@ -3481,7 +3481,7 @@ namespace QUABEVIK
 				System.TimeSpan newts = TimeSpan.FromTicks(ldt.Ticks);
 				System.TimeSpan oldts = TimeSpan.FromTicks(lastDT.Ticks);
 				newts = newts.Subtract(oldts);
-				if(newts.Minutes > PSproperties.minuts)
+				if((int)newts.TotalMinutes > PSproperties.minuts)
 				{
 					Application.Exit();
 				}

@@ -186,13 +186,13 @@ namespace QUABEVIK.Tests
 			Ui ui = new Ui();
 			ui.Run(delegate()
 			{
-				ui.WriteSettings("<leave_inactive>true</leave_inactive><minuts>1</minuts>");
+				ui.WriteSettings("<leave_inactive>true</leave_inactive><minuts>60</minuts>");
 				ui.Start(Ui.Password("secret"));
 				FieldInfo lastDT = typeof(QUABEVIK).GetField("lastDT", BindingFlags.Instance | BindingFlags.NonPublic);
-				lastDT.SetValue(ui.Main, DateTime.Now.AddSeconds(-110));
+				lastDT.SetValue(ui.Main, DateTime.Now.AddSeconds(-3650));
 				Ui.Call(ui.Main, "leaveTimer_Tick", null, EventArgs.Empty);
 				Assert.False(ui.Main.IsDisposed);
-				lastDT.SetValue(ui.Main, DateTime.Now.AddSeconds(-130));
+				lastDT.SetValue(ui.Main, DateTime.Now.AddSeconds(-3670));
 				Ui.Call(ui.Main, "leaveTimer_Tick", null, EventArgs.Empty);
 				Assert.True(ui.Main.IsDisposed);
 			});
