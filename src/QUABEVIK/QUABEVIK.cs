@@ -4002,7 +4002,8 @@ namespace QUABEVIK
 			// The synchroniser gets the same document object. Whatever it changes there is saved
 			// afterwards, together with the sync flag it returns.
 			Synchro pSync = new Synchro(ref multiLang, ref storageDoc, PSproperties.path + "\\" + PSproperties.file);
-			pSync.ShowDialog();
+			if(pSync.ShowDialog() == DialogResult.Yes)
+				LoadTree();
 			PSproperties.syncEnabled = pSync.Sync;
 			SaveStorage();
 		}

@@ -75,11 +75,15 @@ namespace QUABEVIK.Tests
 					Ui.Press(f, "retrData");
 				}, DialogResult.None), ui.Message(), Ui.On<Synchro>(delegate(Synchro f)
 				{
+					XmlDocument doc = Ui.Load(sent);
+					doc.DocumentElement.InnerXml += "<node type='folder' name='Desk' syncinfo='1'></node>";
+					doc.Save(sent);
 					DesktopSync.Program.Main(new string[] {sent});
 					Ui.Press(f, "retrData");
 				}, DialogResult.None));
 				ui.Menu("menuSynchro");
 				Assert.True(ui.Main.PSproperties.syncEnabled);
+				ui.Select("Desk");
 				ui.Select("Bank");
 				ui.Expect(ui.Message(DialogResult.Yes));
 				ui.Menu("menuItemDelete");
@@ -90,7 +94,7 @@ namespace QUABEVIK.Tests
 			Assert.Equal(new object[] {"The data is not synchronized yet", "Delete it? This cannot be undone."}, ui.Messages.ToArray());
 			Assert.False(File.Exists(sent));
 			Assert.Equal("disabled", ui.Data().DocumentElement.Attributes["sync"].Value);
-			Assert.Null(ui.Data().SelectSingleNode("//node"));
+			Assert.Null(ui.Data().SelectSingleNode("//node[@name='Bank']"));
 		}
 
 		[Fact]
