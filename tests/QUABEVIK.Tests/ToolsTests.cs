@@ -94,7 +94,7 @@ namespace QUABEVIK.Tests
 			Assert.Equal(new object[] {"The data is not synchronized yet", "Delete it? This cannot be undone."}, ui.Messages.ToArray());
 			Assert.False(File.Exists(sent));
 			Assert.Equal("disabled", ui.Data().DocumentElement.Attributes["sync"].Value);
-			Assert.Null(ui.Data().SelectSingleNode("//node[@name='Bank']"));
+			Assert.Null(ui.Data().SelectSingleNode("//node[@name!='Desk']"));
 		}
 
 		[Fact]
