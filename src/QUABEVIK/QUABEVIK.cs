@@ -1159,6 +1159,7 @@ namespace QUABEVIK
 						{
 							MessageBox.Show(multiLang["wrong_version"], "Nyx Password Storage", MessageBoxButtons.OK, MessageBoxIcon.Warning, MessageBoxDefaultButton.Button1);
 							Application.Exit();
+							return;
 						}
 						// eos means only fields marked secure are encrypted. A file without the
 						// attribute is treated as eos true.
@@ -1303,9 +1304,10 @@ namespace QUABEVIK
 						enpass passForm = new enpass("QUABEVIK.iconres", 1, ref multiLang, ref PSproperties);
 						if(passForm.ShowDialog() == System.Windows.Forms.DialogResult.Cancel)
 						{
-							// Execution continues after Exit, so the code below still runs with
-							// whatever the cancelled form holds.
+							// Exit does not stop this method, so it returns before a file is saved
+							// with no password.
 							Application.Exit();
+							return;
 						}
 						LoadIcons();
 						bf.SetPassword(passForm.EnteredPassword);
@@ -1569,6 +1571,12 @@ namespace QUABEVIK
 		{
 			resetTimer();
 			XmlNode storageNode = storageDoc.DocumentElement;
+			// A store that failed to load and was not restored has no root: the program is
+			// leaving, as Exit does not stop the caller.
+			if(storageNode == null)
+			{
+				return;
+			}
 
 			TreeNode tnPSWD = new TreeNode();
 			tnPSWD.Text = "Nyx Password Storage";
