@@ -3232,6 +3232,11 @@ namespace QUABEVIK
 						SaveStorage();
 						// The tree node is removed only after the file is saved.
 						fNode.Remove();
+						// A cut item that is deleted is no longer there to paste.
+						if(fNode == bufferTreeNode && bufferMode == 'M')
+						{
+							bufferMode = 'E';
+						}
 					}
 				}
 			}

@@ -195,10 +195,19 @@ namespace QUABEVIK.Tests
 				ui.Select("Archive");
 				ui.Menu("menuCPaste");
 				Assert.Equal(2, ui.Select("Archive").Nodes.Count);
+				Assert.Equal("alice", ui.Data().SelectSingleNode("//node[@name='Archive']/node[@name='Bank (copy)']/uname").InnerText);
+				// A cut item that is then deleted is not pasted.
+				ui.Select("Bank (copy)");
+				ui.Menu("menuItemCut");
+				ui.Expect(ui.Message(DialogResult.Yes));
+				ui.Menu("menuItemDelete");
+				ui.Select("Nyx Password Storage");
+				ui.Menu("menuItemPaste");
+				Assert.Equal(1, ui.Select("Archive").Nodes.Count);
 			});
 			XmlDocument data = ui.Data();
 			Assert.Equal(0, data.SelectNodes("/storage/node[@type='item']").Count);
-			Assert.Equal("alice", data.SelectSingleNode("//node[@name='Archive']/node[@name='Bank (copy)']/uname").InnerText);
+			Assert.Null(data.SelectSingleNode("//node[@name='Bank (copy)']"));
 			Assert.NotNull(data.SelectSingleNode("//node[@name='Archive']/node[@name='Bank']/pass"));
 		}
 
