@@ -3847,8 +3847,8 @@ namespace QUABEVIK
 
 		/// <summary>
 		/// Depth-first search from the storage element. A node matches on its name, or for items
-		/// also on any child field, decrypted the same way as in viewItem. A matching name already
-		/// in foundStrings returns null at once, without looking further down that branch.
+		/// also on any child field, decrypted the same way as in viewItem. An item whose name is
+		/// already in foundStrings returns null; a folder found before has its children searched.
 		/// </summary>
 		private XmlNode SearchItem(ref XmlNode searchNode, string searchString, bool caseSensivity)
 		{
@@ -3868,7 +3868,7 @@ namespace QUABEVIK
 								foundStrings.Add(nodeName);
 								return searchNode;
 							}
-							else
+							else if(searchNode.Attributes["type"].InnerText == "item")
 							{
 								return null;
 							}
@@ -3927,7 +3927,7 @@ namespace QUABEVIK
 								foundStrings.Add(nodeName);
 								return searchNode;
 							}
-							else
+							else if(searchNode.Attributes["type"].InnerText == "item")
 							{
 								return null;
 							}
@@ -3981,8 +3981,8 @@ namespace QUABEVIK
 			{
 				return null;
 			}
-			// Reached only for the storage element and for folders whose name does not match, so
-			// their children are searched.
+			// Reached only for the storage element and for folders not returned above, so their
+			// children are searched.
 			chNode = searchNode.ChildNodes;
 			if(chNode != null)
 			{

@@ -223,10 +223,16 @@ namespace QUABEVIK.Tests
 			ui.Run(delegate()
 			{
 				ui.Open();
-				AddBank(ui);
+				ui.Select("Nyx Password Storage");
+				ui.Expect(Folder("Banks"));
+				ui.Menu("menuItemNewFolder");
+				AddBank(ui, "Banks");
 				ui.Select("Nyx Password Storage");
 				ui.Expect(Find("BAN"));
 				ui.Menu("menuFind");
+				Assert.Equal("Banks", ui.Tree.SelectedNode.Text);
+				// The items of a folder found before are searched too.
+				ui.Menu("menuFindNext");
 				Assert.Equal("Bank", ui.Tree.SelectedNode.Text);
 				ui.Select("Nyx Password Storage");
 				ui.Expect(Find("pw-4"));
