@@ -167,6 +167,8 @@ namespace QUABEVIK
 				// icon.
 				graph.DrawIcon(icon, 0, 0);
 				graph.Dispose();
+				fillBrush.Dispose();
+				srcRegion.Dispose();
 				pictureBox1.Image = imgBtm1;
 			}
 			
@@ -181,6 +183,8 @@ namespace QUABEVIK
                 graph.FillRegion(fillBrush, srcRegion);
                 graph.DrawIcon(icon, 0, 0);
 				graph.Dispose();
+				fillBrush.Dispose();
+				srcRegion.Dispose();
 				pictureBox2.Image = imgBtm2;
 			}
 			
@@ -195,6 +199,8 @@ namespace QUABEVIK
                 graph.FillRegion(fillBrush, srcRegion);
                 graph.DrawIcon(icon, 0, 0);
 				graph.Dispose();
+				fillBrush.Dispose();
+				srcRegion.Dispose();
 				pictureBox3.Image = imgBtm3;
 			}
 			
@@ -209,6 +215,8 @@ namespace QUABEVIK
                 graph.FillRegion(fillBrush, srcRegion);
                 graph.DrawIcon(icon, 0, 0);
 				graph.Dispose();
+				fillBrush.Dispose();
+				srcRegion.Dispose();
 				pictureBox4.Image = imgBtm4;
 			}
 		}

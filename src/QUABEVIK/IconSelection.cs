@@ -43,6 +43,11 @@ namespace QUABEVIK
 		/// </summary>
 		protected override void Dispose( bool disposing )
 		{
+			// Releases the image list that OnLoad makes.
+			if(disposing && imL != null)
+			{
+				imL.Dispose();
+			}
 			base.Dispose( disposing );
 		}
 

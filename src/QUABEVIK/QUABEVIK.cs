@@ -1023,6 +1023,12 @@ namespace QUABEVIK
 		{
 			try
 			{
+				// The toolbar and the tree keep the list they were given; a list neither shows is
+				// released.
+				if(IconList != toolBar.ImageList && IconList != StorageTree.ImageList)
+				{
+					IconList.Dispose();
+				}
 				IconList = null;
 				IconList = new ImageList();
 				System.Drawing.Icon iTmp;
@@ -1243,6 +1249,7 @@ namespace QUABEVIK
 								MessageBox.Show(multiLang["wrong_password"], "Nyx Password Storage", MessageBoxButtons.OK, MessageBoxIcon.Warning, MessageBoxDefaultButton.Button1);
 							}
 						}
+						passForm.Dispose();
 						if(finished)
 						{
 							break;
@@ -4086,10 +4093,17 @@ namespace QUABEVIK
 							byteData = new byte[inStrm.Length];
 							// A single Read is assumed to return the whole resource.
 							inStrm.Read(byteData, 0, (Int32)inStrm.Length);
+							inStrm.Close();
 							System.IO.FileStream outStrm;
 							outStrm = System.IO.File.Create(curFolder + "\\" + lang);
-							outStrm.Write(byteData, 0, (Int32)inStrm.Length);
-							outStrm.Close();
+							try
+							{
+								outStrm.Write(byteData, 0, byteData.Length);
+							}
+							finally
+							{
+								outStrm.Close();
+							}
 						}
 					}
 					catch(Exception)
