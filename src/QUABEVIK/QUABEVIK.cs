@@ -2355,9 +2355,8 @@ namespace QUABEVIK
 			int depth = 0;
 			string[] path;
 			TreeNode pnode;
-			// Holds tn and each ancestor's text, leaf first, so the tree may be at most 10 levels
-			// deep counting the root and tn.
-			path = new string[10];
+			// Holds tn and each ancestor's text, leaf first.
+			path = new string[tn.Level + 1];
 			for(pnode = tn; pnode != null; pnode = pnode.Parent)
 			{
 				path[depth] = pnode.Text;
@@ -2540,7 +2539,7 @@ namespace QUABEVIK
 					int depth = 0;
 					string[] path;
 					TreeNode pnode;
-					path = new string[10];
+					path = new string[fNode.Level + 1];
 					for(pnode = fNode; pnode != null; pnode = pnode.Parent)
 					{
 						path[depth] = pnode.Text;
@@ -3163,7 +3162,9 @@ namespace QUABEVIK
 							}
 						}
 						SaveNewItem(ref fNewSect, ref psi);
-						Sort(ref fNode);
+						// The item's folder, so a renamed item takes its place.
+						TreeNode parentNode = fNode.Parent;
+						Sort(ref parentNode);
 					}
 				}
 			}
@@ -3194,7 +3195,7 @@ namespace QUABEVIK
 					int depth = 0;
 					string[] path;
 					TreeNode pnode;
-					path = new string[10];
+					path = new string[fNode.Level + 1];
 					for(pnode = fNode; pnode != null; pnode = pnode.Parent)
 					{
 						path[depth] = pnode.Text;
@@ -3539,7 +3540,7 @@ namespace QUABEVIK
 					int depth = 0;
 					string[] path;
 					TreeNode pnode;
-					path = new string[10];
+					path = new string[fNode.Level + 1];
 					for(pnode = fNode; pnode != null; pnode = pnode.Parent)
 					{
 						path[depth] = pnode.Text;
@@ -3604,7 +3605,7 @@ namespace QUABEVIK
 					int depth = 0;
 					string[] path;
 					TreeNode pnode;
-					path = new string[10];
+					path = new string[fNode.Level + 1];
 					for(pnode = fNode; pnode != null; pnode = pnode.Parent)
 					{
 						path[depth] = pnode.Text;
@@ -4021,7 +4022,8 @@ namespace QUABEVIK
 		{
 			// The synchroniser gets the same document object. Whatever it changes there is saved
 			// afterwards, together with the sync flag it returns.
-			Synchro pSync = new Synchro(ref multiLang, ref storageDoc, PSproperties.path + "\\" + PSproperties.file);
+			// A file at the root is named "\file", as in SaveStorage.
+			Synchro pSync = new Synchro(ref multiLang, ref storageDoc, (PSproperties.path == "\\" ? "" : PSproperties.path) + "\\" + PSproperties.file);
 			if(pSync.ShowDialog() == DialogResult.Yes)
 				LoadTree();
 			PSproperties.syncEnabled = pSync.Sync;
@@ -4133,7 +4135,7 @@ namespace QUABEVIK
 					int depth = 0;
 					string[] path;
 					TreeNode pnode;
-					path = new string[10];
+					path = new string[fNode.Level + 1];
 					for(pnode = fNode; pnode != null; pnode = pnode.Parent)
 					{
 						path[depth] = pnode.Text;
