@@ -233,7 +233,7 @@ namespace QUABEVIK
 			// menuGen
 			// 
 			this.menuGen.Text = "Generate password...";
-			this.menuGen.Click += new System.EventHandler(this.menuItem1_Click);
+			this.menuGen.Click += new System.EventHandler(this.menuGen_Click);
 			// 
 			// menuItem4
 			// 
@@ -252,7 +252,7 @@ namespace QUABEVIK
 			// menuSynchro
 			// 
 			this.menuSynchro.Text = "Synchronization...";
-			this.menuSynchro.Click += new System.EventHandler(this.menuItem7_Click);
+			this.menuSynchro.Click += new System.EventHandler(this.menuSynchro_Click);
 			this.menuLang.Text = "Language";
 			// 
 			// menuItem2
@@ -349,7 +349,7 @@ namespace QUABEVIK
 			// menuFindNext
 			// 
 			this.menuFindNext.Text = "Find next";
-			this.menuFindNext.Click += new System.EventHandler(this.menuItem9_Click);
+			this.menuFindNext.Click += new System.EventHandler(this.menuFindNext_Click);
 			this.toolBar.Buttons.Add(this.newItemButton);
 			this.toolBar.Buttons.Add(this.newFolderButton);
 			this.toolBar.Buttons.Add(this.vieweditItemButton);
@@ -2507,7 +2507,7 @@ namespace QUABEVIK
 		}
 
 		// USED ALL
-		private void menuItem1_Click(object sender, System.EventArgs e)
+		private void menuGen_Click(object sender, System.EventArgs e)
 		{
 			CybeNex.PassGen pg = new CybeNex.PassGen(ref multiLang, ref PSproperties);
 			pg.ShowDialog();
@@ -4018,7 +4018,7 @@ namespace QUABEVIK
 			hf.Dispose();
 		}
 
-		private void menuItem7_Click(object sender, System.EventArgs e)
+		private void menuSynchro_Click(object sender, System.EventArgs e)
 		{
 			// The synchroniser gets the same document object. Whatever it changes there is saved
 			// afterwards, together with the sync flag it returns.
@@ -4030,7 +4030,7 @@ namespace QUABEVIK
 			SaveStorage();
 		}
 
-		private void menuItem9_Click(object sender, System.EventArgs e)
+		private void menuFindNext_Click(object sender, System.EventArgs e)
 		{
 			FindItem(true);
 		}
