@@ -13,7 +13,7 @@ namespace QUABEVIK
 	public class BackupQ : System.Windows.Forms.Form
 	{
 		private System.Windows.Forms.Label infoLabel;
-		private System.Windows.Forms.Button b1;
+		private System.Windows.Forms.Button buttonAutoBackup;
 		private Microsoft.WindowsCE.Forms.InputPanel inputPanel;
 		private System.Windows.Forms.Button button1;
 		private System.Windows.Forms.Button button2;
@@ -27,9 +27,9 @@ namespace QUABEVIK
 			// The autobackup button is only usable when the caller reports an autobackup exists.
 			if (autoBackup)
 			{
-				this.b1.Enabled=true;
+				this.buttonAutoBackup.Enabled=true;
 			}
-			else this.b1.Enabled = false;
+			else this.buttonAutoBackup.Enabled = false;
 			// Without the error flag the texts change and the exit button is hidden, so only the
 			// two restore choices are offered.
 			if (errorFlag)
@@ -43,7 +43,7 @@ namespace QUABEVIK
 			}
            // Translated texts replace the designer defaults and must come after
            // InitializeComponent.
-           b1.Text = multiLang["b_restore_autobackup"];
+           buttonAutoBackup.Text = multiLang["b_restore_autobackup"];
 			button1.Text = multiLang["b_restore_manual"];
 			button2.Text = multiLang["b_exit"];
 		   inputPanel.Enabled=false;
@@ -68,7 +68,7 @@ namespace QUABEVIK
 		{
 			System.Resources.ResourceManager resources = new System.Resources.ResourceManager(typeof(BackupQ));
 			this.infoLabel = new System.Windows.Forms.Label();
-			this.b1 = new System.Windows.Forms.Button();
+			this.buttonAutoBackup = new System.Windows.Forms.Button();
 			this.button1 = new System.Windows.Forms.Button();
 			this.button2 = new System.Windows.Forms.Button();
 			this.inputPanel = new Microsoft.WindowsCE.Forms.InputPanel();
@@ -77,10 +77,10 @@ namespace QUABEVIK
 			this.infoLabel.Size = new System.Drawing.Size(224, 56);
 			this.infoLabel.Text = "Error has occured during loading data file. Choose your action";
 			this.infoLabel.TextAlign = ContentAlignment.TopCenter;
-			this.b1.Location = new System.Drawing.Point(13, 88);
-			this.b1.Size = new System.Drawing.Size(216, 24);
-			this.b1.Text = "Restore from autobackup";			
-			this.b1.Click += new System.EventHandler(this.b1_Click);
+			this.buttonAutoBackup.Location = new System.Drawing.Point(13, 88);
+			this.buttonAutoBackup.Size = new System.Drawing.Size(216, 24);
+			this.buttonAutoBackup.Text = "Restore from autobackup";			
+			this.buttonAutoBackup.Click += new System.EventHandler(this.buttonAutoBackup_Click);
 			this.button1.Location = new System.Drawing.Point(13, 123);
 			this.button1.Size = new System.Drawing.Size(216, 24);
 			this.button1.Text = "Restore from manual backup";
@@ -92,7 +92,7 @@ namespace QUABEVIK
 			this.BackColor = Color.Red;
 			this.Controls.Add(this.button2);
 			this.Controls.Add(this.button1);
-			this.Controls.Add(this.b1);
+			this.Controls.Add(this.buttonAutoBackup);
 			this.Controls.Add(this.infoLabel);
 			this.Icon = ((System.Drawing.Icon)(resources.GetObject("$this.Icon")));
 			this.Text = "QUABEVIK";
@@ -102,7 +102,7 @@ namespace QUABEVIK
 
 	
 
-		private void b1_Click(object sender, System.EventArgs e)
+		private void buttonAutoBackup_Click(object sender, System.EventArgs e)
 		{
 			// Retry means restore from autobackup, Ignore means manual backup and Cancel means
 			// leave; the caller relies on this mapping.

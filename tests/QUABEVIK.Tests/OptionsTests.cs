@@ -139,7 +139,7 @@ namespace QUABEVIK.Tests
 				Assert.Null(Ui.Load(autobackup).SelectSingleNode("//node"));
 				ui.Expect(
 					Ui.On<properties>(f => Ui.Press(f, "restoreButton"), DialogResult.None),
-					Ui.On<BackupQ>(f => Ui.Press(f, "b1"), DialogResult.None),
+					Ui.On<BackupQ>(f => Ui.Press(f, "buttonAutoBackup"), DialogResult.None),
 					Ui.Password("secret"));
 				ui.Menu("menuOptions");
 				Assert.Equal(0, ui.Tree.Nodes[0].Nodes.Count);
@@ -162,7 +162,7 @@ namespace QUABEVIK.Tests
 					Ui.On<BackupQ>(delegate(BackupQ f)
 					{
 						Assert.Equal("An error occurred while loading the data file. Choose your action", ((Label)Ui.Get(f, "infoLabel")).Text);
-						Ui.Press(f, "b1");
+						Ui.Press(f, "buttonAutoBackup");
 					}, DialogResult.None),
 					Ui.Password("secret"));
 				Assert.Equal("storage", ui.Data().DocumentElement.Name);
