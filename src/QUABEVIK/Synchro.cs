@@ -236,18 +236,18 @@ namespace QUABEVIK {
 		private void retrData_Click(object sender, EventArgs e) {
 			// The file counts as finished only if it loads and its root has a synchronized
 			// attribute and eos="yes"; any exception counts as unfinished.
-			bool failFixByte = false;
+			bool unfinished = false;
 			XmlDocument syncData = new XmlDocument();
 			try {
 				syncData.Load("\\My Documents\\npssync.dat");
 				XmlNode sRoot = syncData.DocumentElement;
 				if (sRoot.Attributes["synchronized"] != null) {
-					if (sRoot.Attributes["eos"].InnerText == "yes") failFixByte = false; else failFixByte = true;
-				} else failFixByte = true;
+					if (sRoot.Attributes["eos"].InnerText == "yes") unfinished = false; else unfinished = true;
+				} else unfinished = true;
 			} catch (Exception) {
-				failFixByte = true;
+				unfinished = true;
 			}
-			if (failFixByte)
+			if (unfinished)
 				MessageBox.Show(multiLang["ms_not_sync"], "Nyx Password Storage", MessageBoxButtons.OK, MessageBoxIcon.Exclamation, MessageBoxDefaultButton.Button1);
 			else {
 				// mainData is the caller's document object, so loading into it hands the merged
