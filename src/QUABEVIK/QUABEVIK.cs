@@ -964,26 +964,26 @@ namespace QUABEVIK
 						xePad.InnerText = PSproperties.digitPad.ToString().ToLower();
 						property.AppendChild(xePad);
 					}
-					XmlNodeList upgrCount = propertyDoc.GetElementsByTagName("passgen_length");
-					if(upgrCount.Count < 1)
+					XmlNodeList upgrLength = propertyDoc.GetElementsByTagName("passgen_length");
+					if(upgrLength.Count < 1)
 					{
-						XmlElement xePgc = propertyDoc.CreateElement("passgen_length");
-						xePgc.InnerText = PSproperties.passgen_length.ToString();
-						property.AppendChild(xePgc);
+						XmlElement xeLength = propertyDoc.CreateElement("passgen_length");
+						xeLength.InnerText = PSproperties.passgen_length.ToString();
+						property.AppendChild(xeLength);
 					}
 					XmlNodeList upgrBkpPath = propertyDoc.GetElementsByTagName("backup_path");
 					if(upgrBkpPath.Count < 1)
 					{
-						XmlElement xePgc = propertyDoc.CreateElement("backup_path");
-						xePgc.InnerText = PSproperties.backupPath;
-						property.AppendChild(xePgc);
+						XmlElement xeBkpPath = propertyDoc.CreateElement("backup_path");
+						xeBkpPath.InnerText = PSproperties.backupPath;
+						property.AppendChild(xeBkpPath);
 					}
 					XmlNodeList upgrBkpFile = propertyDoc.GetElementsByTagName("backup_file");
 					if(upgrBkpFile.Count < 1)
 					{
-						XmlElement xePgc = propertyDoc.CreateElement("backup_file");
-						xePgc.InnerText = PSproperties.backupFile;
-						property.AppendChild(xePgc);
+						XmlElement xeBkpFile = propertyDoc.CreateElement("backup_file");
+						xeBkpFile.InnerText = PSproperties.backupFile;
+						property.AppendChild(xeBkpFile);
 					}
 					XmlNodeList file = propertyDoc.GetElementsByTagName("file");
 					if(file.Count < 1)
@@ -1086,7 +1086,7 @@ namespace QUABEVIK
 		private void LoadXmlData()
 		{
 			resetTimer();
-			bool flag = false;
+			bool loadFailed = false;
 			try
 			{
 				string fileName;
@@ -1291,10 +1291,10 @@ namespace QUABEVIK
 			{
 				// Any failure while loading, including bad xml or a missing attribute, is handled
 				// only by the restore dialog below, with errorFlag set.
-				flag = true;
+				loadFailed = true;
 			}
 
-			if(flag == true)
+			if(loadFailed == true)
 			{
 				BackupDialog(true);
 			}
@@ -2886,8 +2886,8 @@ namespace QUABEVIK
 					{
 						// The old element is removed before the rewrite. SaveNewItem then adds a
 						// new one with a fresh syncinfo under the same folder.
-						XmlNode prentFrag = forder.ParentNode;
-						prentFrag.RemoveChild(forder);
+						XmlNode fparent = forder.ParentNode;
+						fparent.RemoveChild(forder);
 						TreeNode fNewSect = fNode;
 
 						fNewSect.Text = psi.Name;
@@ -3997,10 +3997,10 @@ namespace QUABEVIK
 		private void SelectFoundItem(string name)
 		{
 			TreeNodeCollection tnc = StorageTree.Nodes;
-			sfi(ref tnc, name);
+			SelectNodeByText(ref tnc, name);
 		}
 
-		private bool sfi(ref TreeNodeCollection tnc, string nodeName)
+		private bool SelectNodeByText(ref TreeNodeCollection tnc, string nodeName)
 		{
 			foreach(TreeNode tn in tnc)
 			{
@@ -4014,7 +4014,7 @@ namespace QUABEVIK
 					if(tn.Nodes.Count > 0)
 					{
 						TreeNodeCollection ntnc = tn.Nodes;
-						if(sfi(ref ntnc, nodeName) == true)
+						if(SelectNodeByText(ref ntnc, nodeName) == true)
 						{
 							return true;
 						}
