@@ -30,7 +30,7 @@ namespace CybeNex
 			label1.Text = ml["pass_len"];
 			button1.Text = ml["gen_pass"];
 			button2.Text = ml["copy2buffer"];
-			numericUpDown1.Value = (decimal)p.passgen_length;
+			numericUpDown1.Value = p.passgen_length;
 			checkBox1.Checked = p.passgen_ul;
 			checkBox2.Checked = p.passgen_ll;
 			checkBox3.Checked = p.passgen_d;

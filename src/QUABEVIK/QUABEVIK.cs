@@ -480,9 +480,7 @@ namespace QUABEVIK
 			{
 				ChLang choice;
 				string setLang;
-				string[] availLang = new string[20];
-				// Replaces the 20-slot array just allocated; only the returned array is used.
-				availLang = multiLang.AvailableLanguages();
+				string[] availLang = multiLang.AvailableLanguages();
 				
 				choice = new ChLang(ref availLang);
 				if(choice.ShowDialog() == DialogResult.OK)
@@ -1029,7 +1027,6 @@ namespace QUABEVIK
 				{
 					IconList.Dispose();
 				}
-				IconList = null;
 				IconList = new ImageList();
 				IconList.Images.Add(IconsManager.getIcon(IconsManager.NewItem));
 				IconList.Images.Add(IconsManager.getIcon(IconsManager.NewFolder));
@@ -1937,7 +1934,6 @@ namespace QUABEVIK
 			resetTimer();
 			bool oldEOS = PSproperties.encryptOnlySecure;
 			bool oldLeave = PSproperties.leaveIfInactive;
-			p = null;
 			p = new properties("QUABEVIK.iconres", ref multiLang, ref PSproperties);
 			p.BackupEvent += new BackupHandler(this.p_BackupEvent);
 
@@ -1985,12 +1981,10 @@ namespace QUABEVIK
 		private void toolBar_ButtonClick(object sender, System.Windows.Forms.ToolBarButtonClickEventArgs e)
 		{
 			resetTimer();
-			int index;
 
 			// Buttons are matched by position in the toolbar: 0 new item, 1 new folder, 2 view, 3
 			// find next.
-			index = this.toolBar.Buttons.IndexOf(e.Button);
-			switch(index)
+			switch(this.toolBar.Buttons.IndexOf(e.Button))
 			{
 				case 0:
 				{
@@ -2284,10 +2278,8 @@ namespace QUABEVIK
 		// USED SaveNewItem, Save
 		public static string getCurDateTime()
 		{
-			string result = "";
 			DateTime now = System.DateTime.Now;
-			result = "" + now.Year + now.Month + now.Day + now.Hour + now.Minute;
-			return result;
+			return "" + now.Year + now.Month + now.Day + now.Hour + now.Minute;
 		}
 
 		/// <summary>
@@ -3453,11 +3445,8 @@ namespace QUABEVIK
 		{
 			if(PSproperties.leaveIfInactive == true)
 			{
-				System.DateTime ldt = System.DateTime.Now;
-				System.TimeSpan newts = TimeSpan.FromTicks(ldt.Ticks);
-				System.TimeSpan oldts = TimeSpan.FromTicks(lastDT.Ticks);
-				newts = newts.Subtract(oldts);
-				if((int)newts.TotalMinutes > PSproperties.minuts)
+				System.TimeSpan elapsed = System.DateTime.Now.Subtract(lastDT);
+				if((int)elapsed.TotalMinutes > PSproperties.minuts)
 				{
 					Application.Exit();
 				}
@@ -3864,8 +3853,7 @@ namespace QUABEVIK
 										if(foundStrings.IndexOf(nodeName) == -1)
 										{
 											foundStrings.Add(nodeName);
-											XmlNode returnNode = searchNode;
-											return returnNode;
+											return searchNode;
 										}
 										else
 										{
@@ -3921,8 +3909,7 @@ namespace QUABEVIK
 										if(foundStrings.IndexOf(nodeName) == -1)
 										{
 											foundStrings.Add(nodeName);
-											XmlNode returnNode = searchNode;
-											return returnNode;
+											return searchNode;
 										}
 										else
 										{
@@ -3957,8 +3944,7 @@ namespace QUABEVIK
 						chxNode = SearchItem(ref chxNode, searchString, caseSensivity);
 						if(chxNode != null)
 						{
-							XmlNode returnNode = chxNode;
-							return returnNode;
+							return chxNode;
 						}
 					}
 				}
